@@ -17,6 +17,15 @@ static unsigned char config_key[KEY_SIZE], config_record[RECORD_SIZE];
 static int user_card, user_file;
 static unsigned char user_key[KEY_SIZE], user_record[RECORD_SIZE];
 
+/* Copies data into the card's memory when write is set, else the card's memory into data. */
+static void copy_card(unsigned char *card, unsigned char *data, size_t size, int write)
+{
+    if (write)
+        memcpy(card, data, size);
+    else
+        memcpy(data, card, size);
+}
+
 static int serial_number(unsigned char *uid, unsigned char *length)
 {
     int n = card_uid(uid);
@@ -49,10 +58,7 @@ static int transfer_blocks(unsigned char blk_add, unsigned char num_blk, unsigne
         return DEVICE_ERROR_NO_DATA;
     if (num_blk == 0 || blk_add + num_blk > BLOCKS)
         return DEVICE_ERROR_OUT_OF_INDEX;
-    if (write)
-        memcpy(blocks[blk_add], buffer, num_blk * BLOCK_SIZE);
-    else
-        memcpy(buffer, blocks[blk_add], num_blk * BLOCK_SIZE);
+    copy_card(blocks[blk_add], buffer, num_blk * BLOCK_SIZE, write);
     memcpy(snr, uid, n);
     return 0;
 }
@@ -158,10 +164,7 @@ static int config_record_io(unsigned char *CardData, int write)
         return DEVICE_ERROR_NO_DATA;
     if (!config_card)
         return DEVICE_ERROR_DATA;
-    if (write)
-        memcpy(config_record, CardData, RECORD_SIZE);
-    else
-        memcpy(CardData, config_record, RECORD_SIZE);
+    copy_card(config_record, CardData, RECORD_SIZE, write);
     return 0;
 }
 
@@ -216,10 +219,7 @@ static int user_record_io(const unsigned char *UserKey, int FileID, unsigned cha
         return DEVICE_ERROR_INVALID_DATA;
     if (!user_card || FileID != user_file)
         return DEVICE_ERROR_NO_DATA;
-    if (write)
-        memcpy(user_record, CardData, RECORD_SIZE);
-    else
-        memcpy(CardData, user_record, RECORD_SIZE);
+    copy_card(user_record, CardData, RECORD_SIZE, write);
     return 0;
 }
 
