@@ -1,5 +1,5 @@
-using System;
 using System.Linq;
+using System.Security.Cryptography;
 using QRCode_Reader.Helper;
 using Xunit;
 
@@ -21,11 +21,11 @@ namespace QRCode_Reader.Tests
         [Fact]
         public void EcbWithAKeyOfOddLengthThrows()
         {
-            Assert.Throws<ArgumentNullException>(() => TripleDESHelper.TripleDESEncryptorForECB("0000000000000000", Key + "0"));
+            Assert.Throws<CryptographicException>(() => TripleDESHelper.TripleDESEncryptorForECB("0000000000000000", Key + "0"));
         }
 
         [Fact]
-        public void CbcEncodesAndDecodesBackWithTheCipherTextsLength()
+        public void CbcEncodesAndDecodesBackToThePlainTextsLength()
         {
             byte[] data = Enumerable.Range(0, 11).Select(i => (byte)i).ToArray();
 
@@ -33,9 +33,7 @@ namespace QRCode_Reader.Tests
             byte[] plain = TripleDESHelper.Des3DecodeCBC(CbcKey, CbcIV, cipher);
 
             Assert.Equal(16, cipher.Length);
-            Assert.Equal(16, plain.Length);
-            Assert.Equal(data, plain.Take(11));
-            Assert.All(plain.Skip(11), b => Assert.Equal(0, b));
+            Assert.Equal(data, plain);
         }
 
         [Fact]

@@ -101,6 +101,7 @@ namespace QRCode_Reader.Tests
             Assert.True(Utils.IsNumber("0123"));
             Assert.True(Utils.IsNumber(string.Empty));
             Assert.False(Utils.IsNumber("12a"));
+            Assert.Equal(29, Utils.ConvertDoubleToInt(0.29));
             Assert.Equal(1234, Utils.ConvertDoubleToInt(12.345));
             Assert.Equal(-199, Utils.ConvertDoubleToInt(-1.999));
         }

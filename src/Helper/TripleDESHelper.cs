@@ -40,7 +40,7 @@ namespace QRCode_Reader.Helper
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
             finally
             {
@@ -87,7 +87,7 @@ namespace QRCode_Reader.Helper
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
             finally
             {
@@ -261,7 +261,10 @@ namespace QRCode_Reader.Helper
                 tdsp.Padding = PaddingMode.PKCS7;
                 CryptoStream cs = new CryptoStream(ms, tdsp.CreateDecryptor(key, iv), CryptoStreamMode.Read);
                 byte[] decryptedData = new byte[data.Length];
-                cs.Read(decryptedData, 0, decryptedData.Length);
+                int length = cs.Read(decryptedData, 0, decryptedData.Length);
+                Array.Resize(ref decryptedData, length);
+                cs.Close();
+                ms.Close();
                 return decryptedData;
             }
             catch (CryptographicException e)

@@ -464,9 +464,9 @@ namespace QRCode_Reader.Util
         public static int ConvertDoubleToInt(double val)
         {
             int ret = 0;
-            // The value is scaled to hundredths and truncated toward zero: 12.345 gives 1234, and
-            // -1.999 gives -199.
-            ret = (int)(val * 100);
+            // The value is scaled to hundredths in decimal, so 0.29 gives 29, and truncated toward
+            // zero: 12.345 gives 1234, and -1.999 gives -199.
+            ret = (int)((decimal)val * 100);
             return ret;
         }
         //验证0-9
