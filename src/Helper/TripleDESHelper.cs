@@ -112,17 +112,11 @@ namespace QRCode_Reader.Helper
         /// </summary>
         public static string TripleDESEncryptorForECB(string hexStr, string key)
         {
-            string result;
-
             byte[] Key = HexaStrToArrayByte(key);
             byte[] strArray = HexaStrToArrayByte(hexStr);
-            byte[] IV, bytesEncodeARQC;
-            byte[] s = new byte[8];
-            IV = s;
-            bytesEncodeARQC = Encrypt(strArray, Key, IV);
-            result = System.BitConverter.ToString(bytesEncodeARQC, 0, 8).Replace("-", "");
-
-            return result;
+            byte[] IV = new byte[8];
+            byte[] bytesEncodeARQC = Encrypt(strArray, Key, IV);
+            return System.BitConverter.ToString(bytesEncodeARQC, 0, 8).Replace("-", "");
         }
 
         /// <summary>
@@ -133,10 +127,8 @@ namespace QRCode_Reader.Helper
             string temp = key + key.Substring(0, 16);
             byte[] Key = HexaStrToArrayByte(key);
             byte[] Value = HexaStrToArrayByte(hexStr);
-            byte[] IV,bytesDecodeARQC;
-            byte[] s = new byte[8];
-            IV = s;
-            bytesDecodeARQC = Decrypt(Value, Key, IV);
+            byte[] IV = new byte[8];
+            byte[] bytesDecodeARQC = Decrypt(Value, Key, IV);
             return System.BitConverter.ToString(bytesDecodeARQC, 0, 8).Replace("-", "");
         }
 
@@ -153,7 +145,7 @@ namespace QRCode_Reader.Helper
 
                 for (int j = 0; j < Hexa.Length; j += 2)
                 {
-                    result[j / 2] = (byte)(HexaToDecimal(Hexa.Substring(j, 1).ToString()) * 16 + HexaToDecimal(Hexa.Substring(j + 1, 1).ToString()));
+                    result[j / 2] = (byte)(HexaToDecimal(Hexa.Substring(j, 1)) * 16 + HexaToDecimal(Hexa.Substring(j + 1, 1)));
                 }
             }
 
@@ -170,52 +162,52 @@ namespace QRCode_Reader.Helper
             switch (Hexa.ToUpper())
             {
                 case "1":
-                    result = Convert.ToByte("1");
+                    result = 1;
                     break;
                 case "2":
-                    result = Convert.ToByte("2");
+                    result = 2;
                     break;
                 case "3":
-                    result = Convert.ToByte("3");
+                    result = 3;
                     break;
                 case "4":
-                    result = Convert.ToByte("4");
+                    result = 4;
                     break;
                 case "5":
-                    result = Convert.ToByte("5");
+                    result = 5;
                     break;
                 case "6":
-                    result = Convert.ToByte("6");
+                    result = 6;
                     break;
                 case "7":
-                    result = Convert.ToByte("7");
+                    result = 7;
                     break;
                 case "8":
-                    result = Convert.ToByte("8");
+                    result = 8;
                     break;
                 case "9":
-                    result = Convert.ToByte("9");
+                    result = 9;
                     break;
                 case "0":
-                    result = Convert.ToByte("0");
+                    result = 0;
                     break;
                 case "A":
-                    result = Convert.ToByte(10);
+                    result = 10;
                     break;
                 case "B":
-                    result = Convert.ToByte(11);
+                    result = 11;
                     break;
                 case "C":
-                    result = Convert.ToByte(12);
+                    result = 12;
                     break;
                 case "D":
-                    result = Convert.ToByte(13);
+                    result = 13;
                     break;
                 case "E":
-                    result = Convert.ToByte(14);
+                    result = 14;
                     break;
                 case "F":
-                    result = Convert.ToByte(15);
+                    result = 15;
                     break;
                 default:
                     break;
