@@ -217,12 +217,10 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static DateTime ConvertIntDateTime(double d)
         {
-            DateTime time = DateTime.MinValue;
             // The epoch is built with Kind Unspecified, which TimeZone.ToLocalTime treats as UTC
             // midnight and shifts to local time, so the result is local time. At UTC+8, d = 0
             // gives 08:00 on the epoch day.
-            time = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970,1,1)).AddSeconds(d);
-            return time;
+            return TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970,1,1)).AddSeconds(d);
         }   
 
         /// <summary>
@@ -258,8 +256,7 @@ namespace QRCode_Reader.Util
             string tempStr = string.Empty;
             for (int i = nIndex; i < nIndex + nLen; i++)
             {
-                string tempStr1 = string.Format("{0:X2}", btAryHex[i]);
-                tempStr += tempStr1;
+                tempStr += string.Format("{0:X2}", btAryHex[i]);
             }
             return tempStr;
         }
@@ -271,17 +268,16 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static int ByteArrayToInt(byte[] stream)
         {
-            int value = 0;
             // The order is little-endian: stream[0] is the lowest byte, so {0x78, 0x56, 0x34,
             // 0x12} gives 0x12345678. At least four bytes are needed. With default unchecked
             // arithmetic, stream[3] of 0x80 or more gives a negative result.
-            value = (int)stream[3];
+            int value = stream[3];
             value <<= 8;
-            value += (int)stream[2];
+            value += stream[2];
             value <<= 8;
-            value += (int)stream[1];
+            value += stream[1];
             value <<= 8;
-            value += (int)stream[0];
+            value += stream[0];
             return value;
         }
         /// <summary>
@@ -292,17 +288,16 @@ namespace QRCode_Reader.Util
         /// <returns>转换成的整数</returns>
         public static int ByteArrayToInt(byte[] stream,int startByte)
         {
-            byte[] tempStram = new byte[4];
+            byte[] tempStream = new byte[4];
             // Array.Copy throws when fewer than four bytes remain after startByte.
-            Array.Copy(stream, startByte, tempStram, 0, 4);
-            int value = 0;
-            value = (int)tempStram[3];
+            Array.Copy(stream, startByte, tempStream, 0, 4);
+            int value = tempStream[3];
             value <<= 8;
-            value += (int)tempStram[2];
+            value += tempStream[2];
             value <<= 8;
-            value += (int)tempStram[1];
+            value += tempStream[1];
             value <<= 8;
-            value += (int)tempStram[0];
+            value += tempStream[0];
             return value;
         }
         /// <summary>
@@ -312,16 +307,15 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static uint ByteArrayToUInt(byte[] stream)
         {
-            uint value = 0;
             // The byte order is the same little-endian order, and the whole range 0 to 0xFFFFFFFF
             // fits.
-            value = (uint)stream[3];
+            uint value = stream[3];
             value <<= 8;
-            value += (uint)stream[2];
+            value += stream[2];
             value <<= 8;
-            value += (uint)stream[1];
+            value += stream[1];
             value <<= 8;
-            value += (uint)stream[0];
+            value += stream[0];
             return value;
         }
         /// <summary>
@@ -331,16 +325,15 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static uint ByteArrayToUInt(byte[] stream, int startByte)
         {
-            byte[] tempStram = new byte[4];
-            Array.Copy(stream, startByte, tempStram, 0, 4);
-            uint value = 0;
-            value = (uint)tempStram[3];
+            byte[] tempStream = new byte[4];
+            Array.Copy(stream, startByte, tempStream, 0, 4);
+            uint value = tempStream[3];
             value <<= 8;
-            value += (uint)tempStram[2];
+            value += tempStream[2];
             value <<= 8;
-            value += (uint)tempStram[1];
+            value += tempStream[1];
             value <<= 8;
-            value += (uint)tempStram[0];
+            value += tempStream[0];
             return value;
         }
 
@@ -387,11 +380,10 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static string UnicodetoUtf8String(string str)
         {
-            byte[] Utf8Strings = Encoding.UTF8.GetBytes(str);
+            byte[] utf8Bytes = Encoding.UTF8.GetBytes(str);
             // The round trip returns an equal string, except that unpaired surrogates come back as
             // U+FFFD.
-            string Utf8String = Encoding.UTF8.GetString(Utf8Strings);
-            return Utf8String;
+            return Encoding.UTF8.GetString(utf8Bytes);
             
         }
         /// <summary>
@@ -402,12 +394,10 @@ namespace QRCode_Reader.Util
 
         public static double ConvertDateTimeDouble(DateTime time)
         {
-            double doubleTime = 0;
             // This uses the same local-shifted epoch as ConvertIntDateTime, so time must be a
             // local time. A local time then round-trips back to the same seconds value.
             System.DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            doubleTime = (time - startTime).TotalSeconds;
-            return doubleTime;
+            return (time - startTime).TotalSeconds;
         }
         /// <summary>
         /// 将DateTime 转换为 int类型 
@@ -416,11 +406,9 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static uint ConvertDateTimeInt(DateTime time)
         {
-            uint intResult = 0;
             System.DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             // The cast to uint drops fractional seconds.
-            intResult = (uint)(time - startTime).TotalSeconds;
-            return intResult;
+            return (uint)(time - startTime).TotalSeconds;
         }
 
 
@@ -431,15 +419,13 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static uint ByteArrayToUInteger(byte[] array)
         {
-            uint value = 0;
-
-            value = (uint)array[3];
+            uint value = array[3];
             value <<= 8;
-            value += (uint)array[2];
+            value += array[2];
             value <<= 8;
-            value += (uint)array[1];
+            value += array[1];
             value <<= 8;
-            value += (uint)array[0];
+            value += array[0];
 
 
             return value;
@@ -453,8 +439,7 @@ namespace QRCode_Reader.Util
         {
             // The value is rounded to two places, and the decimal separator follows the current
             // culture.
-            string strVal = string.Format("{0:F2}", val);
-            return strVal;
+            return string.Format("{0:F2}", val);
         }
         /// <summary>
         /// 将Double类型转换为Int类型
@@ -463,11 +448,9 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static int ConvertDoubleToInt(double val)
         {
-            int ret = 0;
             // The value is scaled to hundredths in decimal, so 0.29 gives 29, and truncated toward
             // zero: 12.345 gives 1234, and -1.999 gives -199.
-            ret = (int)((decimal)val * 100);
-            return ret;
+            return (int)((decimal)val * 100);
         }
         //验证0-9
         public static bool IsNumber(string str)
@@ -486,11 +469,9 @@ namespace QRCode_Reader.Util
         /// <returns></returns>
         public static uint ConvertDateTimeByteArray(DateTime time)
         {
-            uint ret = 0;
             // The epoch and the truncation are the same as in ConvertDateTimeInt.
             System.DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            ret = (uint)(time - startTime).TotalSeconds;
-            return ret;
+            return (uint)(time - startTime).TotalSeconds;
         }
 
 
@@ -535,22 +516,22 @@ namespace QRCode_Reader.Util
         /// <summary>
         /// 将Unicode编码的byte数组，转化为str
         /// </summary>
-        /// <param name="utf8Bytes"></param>
+        /// <param name="unicodeBytes"></param>
         /// <returns></returns>
-        public static string BytesToString(byte[] utf8Bytes)
+        public static string BytesToString(byte[] unicodeBytes)
         {
-            return Encoding.Unicode.GetString(utf8Bytes);
+            return Encoding.Unicode.GetString(unicodeBytes);
         }
         /// <summary>
         /// UTF8 Bytes转换String
         /// </summary>
         /// <param name="utf8Bytes"></param>
         /// <param name="startPos"></param>
-        /// <param name="legnth"></param>
+        /// <param name="length"></param>
         /// <returns></returns>
-        public static string UTF8BytesToString(byte[] utf8Bytes, int startPos, int legnth)
+        public static string UTF8BytesToString(byte[] utf8Bytes, int startPos, int length)
         {
-            return Encoding.UTF8.GetString(GetSubByteArray(utf8Bytes, startPos, legnth));
+            return Encoding.UTF8.GetString(GetSubByteArray(utf8Bytes, startPos, length));
         }
         /// <summary>
         /// 获取字节数组
