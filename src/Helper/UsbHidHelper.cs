@@ -50,7 +50,7 @@ namespace QRCode_Reader.Helper
         /// writes. maxLen is a byte, so it is at most 255.
         /// </summary>
         [DllImport(@"ICReader.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        public static extern int GetBootladerVersion(byte addr, ref byte verison, ref byte versionLength, byte maxLen);
+        public static extern int GetBootladerVersion(byte addr, ref byte version, ref byte versionLength, byte maxLen);
         #endregion
 
         #region 擦除操作系统
