@@ -7,7 +7,7 @@
 
 #define FLASH_SIZE 0x10000
 
-static const char version[] = "ICReader stand-in bootloader 1.0";
+static const char bootloader_version[] = "ICReader stand-in bootloader 1.0";
 static unsigned char flash[FLASH_SIZE];
 static int open_link;
 static int checked;
@@ -31,14 +31,14 @@ int USBHidExitCommunicate(void)
     return 0;
 }
 
-int GetBootladerVersion(unsigned char addr, unsigned char *verison, unsigned char *versionLength, unsigned char maxLen)
+int GetBootladerVersion(unsigned char addr, unsigned char *version, unsigned char *versionLength, unsigned char maxLen)
 {
-    size_t length = strlen(version);
+    size_t length = strlen(bootloader_version);
     if (!open_link)
         return DEVICE_ERROR_NO_CONNECT;
     if (maxLen < length)
         return DEVICE_ERROR_OUT_OF_SIZE;
-    memcpy(verison, version, length);
+    memcpy(version, bootloader_version, length);
     *versionLength = (unsigned char)length;
     return 0;
 }
